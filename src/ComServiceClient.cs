@@ -53,9 +53,8 @@ namespace ComServiceProxy
 
         /// <summary>
         /// Builds a new channel with the saved arguments, then logs in again with the saved
-        /// payload. A login return of 1 is treated as failure and thrown. A lost connection or
-        /// timeout during this login returns 0 and is not treated as failure, so the retry that
-        /// follows goes ahead anyway.
+        /// payload. A login return of 1, which a lost connection or timeout during this login
+        /// also gives, is treated as failure and thrown.
         /// </summary>
         private void InicializaServer()
         {
@@ -80,23 +79,17 @@ namespace ComServiceProxy
             {
                 throw (new System.Runtime.InteropServices.COMException(fe.Message));
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException e)
             {
-                // The retry sends Delta again. If the first attempt reached the server before the
-                // connection dropped, the updates may be applied twice.
+                // The channel is renewed but Delta is not sent again: the first attempt may have
+                // reached the server before the connection dropped, so the loss is reported.
                 InicializaServer();
-                object c = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (c == null)
-                    return DBNull.Value;
-                return c;
+                throw (new System.Runtime.InteropServices.COMException(e.GetType().FullName + this.Message));
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException te)
             {
                 InicializaServer();
-                object c = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (c == null)
-                    return DBNull.Value;
-                return c;
+                throw (new System.Runtime.InteropServices.COMException(te.GetType().FullName + this.Message));
             }
             catch (Exception e)
             {
@@ -299,13 +292,14 @@ namespace ComServiceProxy
         #region IComServiceClient Members
 
         /// <summary>
-        /// Opens a new channel each time it is called. The old channel is neither closed nor
-        /// aborted.
+        /// Opens a new channel each time it is called. The old channel, often faulted, is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IWcfService>(valueA, valueB).Channel;
         }
 
@@ -332,13 +326,13 @@ namespace ComServiceProxy
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -520,25 +514,16 @@ namespace ComServiceProxy
             {
                 throw (new System.Runtime.InteropServices.COMException(fe.Message));
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException e)
             {
+                // As in AS_ApplyUpdates, the statement is not run again after a reconnect.
                 InicializaServer();
-
-                object[] s = (object[])pDataIN;
-                object[] Data;
-                int i = com.EjecutarSQL(s, out Data, out pStError);
-                pDataOUT = Data;
-                return i;
+                throw (new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + this.Message));
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException te)
             {
                 InicializaServer();
-
-                object[] s = (object[])pDataIN;
-                object[] Data;
-                int i = com.EjecutarSQL(s, out Data, out pStError);
-                pDataOUT = Data;
-                return i;
+                throw (new System.Runtime.InteropServices.COMException(te.GetType().FullName + "  " + this.Message));
             }
             catch (Exception e)
             {
@@ -564,13 +549,13 @@ namespace ComServiceProxy
             {
                 pDataOut = 0;
                 pStError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException te)
             {
                 pDataOut = 0;
                 pStError = te.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

@@ -36,17 +36,29 @@ namespace Tests
             var dateClient = server.Login("rosa");
             var loginClient = server.Login("rosa");
             var processClient = server.Login("rosa");
+            var applyClient = server.Login("rosa");
+            var sqlClient = server.Login("rosa");
 
             server.Restart();
 
-            var e = Assert.Throws<COMException>(() => dateClient.BuscarFechaServidor());
-            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+            const string lost = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+            Assert.EndsWith(lost, Assert.Throws<COMException>(() => dateClient.BuscarFechaServidor()).Message);
             object data;
             string error;
-            Assert.Equal(0, loginClient.ProgramLogin(new object[] { "rosa", "clave" }, out data, out error));
+            Assert.Equal(1, loginClient.ProgramLogin(new object[] { "rosa", "clave" }, out data, out error));
             Assert.NotEmpty(error);
-            Assert.Equal(0, processClient.Procesar(new object[] { "nomina" }, out data, out error));
+            Assert.Equal(1, processClient.Procesar(new object[] { "nomina" }, out data, out error));
             Assert.NotEmpty(error);
+
+            // Updates and statements are not sent again; the renewed session takes the next call.
+            object owner = null;
+            int errors;
+            Assert.EndsWith(lost, Assert.Throws<COMException>(
+                () => applyClient.AS_ApplyUpdates("reenvio", Encoding.UTF8.GetBytes("uno\n"), 0, out errors, ref owner)).Message);
+            Assert.EndsWith(lost, Assert.Throws<COMException>(
+                () => sqlClient.EjecutarSQL(new object[] { "UPDATE T SET A = 1" }, out data, out error)).Message);
+            Assert.Equal("Proveedor desconocido: reenvio",
+                Assert.Throws<COMException>(() => applyClient.AS_GetParams("reenvio", ref owner)).Message);
         }
     }
 }

@@ -2,7 +2,12 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading;
 using ComServiceProxy;
+using Xunit;
+
+// Mono's configuration reading is not thread-safe, so hosts are not opened from parallel test classes.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
@@ -24,10 +29,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// A client with a session opened.
+        /// A client with a session opened. Mono's net.tcp listener can lose a connection that
+        /// arrives while another session is closing, so each connection waits a moment first.
         /// </summary>
         public ComServiceClient Connect()
         {
+            Thread.Sleep(200);
             var client = new ComServiceClient();
             client.Set_Appserver(Address, "AppServer");
             return client;
