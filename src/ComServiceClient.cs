@@ -44,8 +44,8 @@ namespace ComServiceProxy
         /// The two Set_Appserver arguments, kept so InicializaServer can build the same channel
         /// again.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         public ComServiceClient()
         {
@@ -58,7 +58,7 @@ namespace ComServiceProxy
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw (new System.Runtime.InteropServices.COMException(g_Txterror));
         }
@@ -294,13 +294,13 @@ namespace ComServiceProxy
         /// <summary>
         /// Opens a new channel each time it is called. The old channel, often faulted, is aborted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IWcfService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IWcfService>(server, service).Channel;
         }
 
 

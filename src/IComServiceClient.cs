@@ -14,7 +14,7 @@ namespace ComServiceProxy
         /// <summary>
         /// Must be called before any other member, since it creates the channel.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         /// <summary>
         /// A return of 1 means login failed. A lost connection or timeout returns 0 with the
         /// message in p_txtError.
