@@ -38,7 +38,7 @@ namespace ComServiceProxy
         /// </summary>
         object g_data_in;
         object g_data_out;
-        string g_Txterror;
+        string g_txtError;
 
         /// <summary>
         /// The two Set_Appserver arguments, kept so InicializaServer can build the same channel
@@ -59,8 +59,8 @@ namespace ComServiceProxy
         private void InicializaServer()
         {
             Set_Appserver(g_server, g_service);
-            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
-                throw (new System.Runtime.InteropServices.COMException(g_Txterror));
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_txtError) == 1)
+                throw (new System.Runtime.InteropServices.COMException(g_txtError));
         }
         #region IAppServer Members
 
@@ -454,8 +454,7 @@ namespace ComServiceProxy
             try
             {
                 object[] s = (object[])pDataIN;
-                int i = com.GenerarRMT(s);
-                return i;
+                return com.GenerarRMT(s);
             }
             catch (System.ServiceModel.FaultException fe)
             {
