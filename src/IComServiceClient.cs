@@ -16,7 +16,7 @@ namespace ComServiceProxy
         /// </summary>
         void Set_Appserver(string server, string service);
         /// <summary>
-        /// A return of 1 means login failed. A lost connection or timeout returns 0 with the
+        /// A return of 1 means login failed, a lost connection or timeout included, with the
         /// message in p_txtError.
         /// </summary>
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
