@@ -69,7 +69,7 @@ namespace ComServiceProxy
             try
             {
                 // Null is turned into DBNull.Value because the COM caller expects a variant it can
-                // test as empty. The retry paths do the same.
+                // test as empty.
                 object c = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (c == null)
                     return DBNull.Value;
